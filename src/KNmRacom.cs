@@ -100,21 +100,20 @@ namespace KNmRacomBD
                 // reconnect.
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex)
             {
-                // A dropped connection is retried once on a fresh channel after logging in again.
-                // If the retry fails too, its exception goes straight to the caller.
+                // The server may have applied the delta before the connection dropped, so it is
+                // not sent again: a fresh channel is logged in and the caller gets the inactivity
+                // message.
                 InicializaServer();
-                object retValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return retValue == null ? DBNull.Value : retValue;
+                throw new COMException(ex.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException tpe)
             {
-                // A timeout leaves the session channel faulted, so the call is repeated once on a
-                // newly built and logged-in channel.
+                // A timeout leaves the session channel faulted; as above, the channel is rebuilt
+                // and logged in, and the delta is not repeated.
                 InicializaServer();
-                object retValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return retValue == null ? DBNull.Value : retValue;
+                throw new COMException(tpe.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -555,25 +554,17 @@ namespace KNmRacomBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex)
             {
-                // Like AS_ApplyUpdates, SQL execution is retried once after reconnecting; the
-                // statement may run twice if the first attempt reached the server.
+                // Like AS_ApplyUpdates, SQL execution is not repeated after reconnecting, as the
+                // statement may have run if the first attempt reached the server.
                 InicializaServer();
-                object[] Aux = (object[])pDataIN;
-                object[] Respuesta;
-                int retorna = com.EjecutarSQL(Aux, out Respuesta, out pStError);
-                pDataOUT = Respuesta;
-                return retorna;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException tpe)
             {
                 InicializaServer();
-                object[] Aux = (object[])pDataIN;
-                object[] Respuesta;
-                int retorna = com.EjecutarSQL(Aux, out Respuesta, out pStError);
-                pDataOUT = Respuesta;
-                return retorna;
+                throw new COMException(tpe.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

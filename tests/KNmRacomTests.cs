@@ -148,16 +148,20 @@ namespace KNmRacomBD.Tests
         }
 
         [Fact]
-        public void LostConnection_RetriedCallsReconnectAndLogInAgain()
+        public void LostConnection_ReconnectsAndLogsInAgain_RepeatingNoUpdate()
         {
             int count;
             object parameters = DBNull.Value, ownerData = null, dataOut;
             string error;
             RestartServer();
             Assert.Equal("Clientes|select|", racom.AS_GetRecords("Clientes", -1, out count, 0, "select", ref parameters, ref ownerData));
+            // The server may have applied an update before the connection dropped, so it is not sent
+            // again; the next call runs on the new login.
             RestartServer();
+            Assert.Equal(typeof(TimeoutException).FullName + Inactivity, Assert.Throws<COMException>(() => racom.AS_ApplyUpdates("Clientes", new byte[] { 1 }, 0, out count, ref ownerData)).Message);
             Assert.Equal(DBNull.Value, racom.AS_ApplyUpdates("Clientes", new byte[] { 1 }, 0, out count, ref ownerData));
             RestartServer();
+            Assert.Equal(typeof(TimeoutException).FullName + "  " + Inactivity, Assert.Throws<COMException>(() => racom.EjecutarSQL(new object[] { "delete from t" }, out dataOut, out error)).Message);
             Assert.Equal(0, racom.EjecutarSQL(new object[] { "delete from t" }, out dataOut, out error));
         }
 
