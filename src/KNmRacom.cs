@@ -71,8 +71,12 @@ namespace KNmRacomBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel replaces the old one without closing it; only Dispose closes the
+            // The channel being replaced may be faulted, so it is aborted; Dispose closes the
             // current channel.
+            if (null != com)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKNmRacomWCF>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -348,18 +352,17 @@ namespace KNmRacomBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // A communication failure or timeout returns 0 and the message, with no exception
-                // and no retry. Since 0 is not 1, InicializaServer does not see this as a login
-                // failure, and the call after it runs on the new channel.
+                // A communication failure or timeout returns 1, a failed login, and the message,
+                // with no exception and no retry, so InicializaServer raises it.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException tpe)
             {
                 p_data_out = 0;
                 p_txtError = tpe.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
