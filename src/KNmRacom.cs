@@ -41,8 +41,8 @@ namespace KNmRacomBD
         /// Connection arguments kept from Set_Appserver so InicializaServer can build a new channel
         /// with the same settings.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         #region "METODO AS"
 
@@ -57,7 +57,7 @@ namespace KNmRacomBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -67,17 +67,17 @@ namespace KNmRacomBD
         /// <summary>
         /// Metodo que inicia la referencia al servidor WCF
         /// </summary>       
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The channel being replaced may be faulted, so it is aborted; Dispose closes the
             // current channel.
             if (null != com)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IKNmRacomWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmRacomWCF>(host, port).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
