@@ -7,14 +7,14 @@ using System.ServiceModel;
 
 namespace KNmRacomBD
 {
-    [ClassInterface(ClassInterfaceType.AutoDual)]
-    [ComVisible(true)]
-    [ProgId("KNmRacomBD.KNmRacom")]
-    [Guid("D6594891-6C40-4B74-9701-8F6BB17577A6")]
     #region "CLASE KACTUS"
     /// <summary>
     /// CLASE KACTUS
     /// </summary>
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [ComVisible(true)]
+    [ProgId("KNmRacomBD.KNmRacom")]
+    [Guid("D6594891-6C40-4B74-9701-8F6BB17577A6")]
     public class KNmRacom : IKNmRacom, IAppServer, IDisposable
     {
 
