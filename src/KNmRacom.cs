@@ -144,7 +144,7 @@ namespace KNmRacomBD
                 Params = "";
             }
             object[] Aux;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 Aux = (object[])Params;
             }
@@ -155,11 +155,11 @@ namespace KNmRacomBD
             }
             try
             {
-                object aa = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Aux, ref OwnerData);
+                object retValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Aux, ref OwnerData);
                 // Params comes back to the caller as an empty string, not the Aux the service
                 // returned.
                 Params = "";
-                return aa;
+                return retValue;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -168,16 +168,16 @@ namespace KNmRacomBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object aa = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Aux, ref OwnerData);
+                object retValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Aux, ref OwnerData);
                 Params = "";
-                return aa;
+                return retValue;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object aa = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Aux, ref OwnerData);
+                object retValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Aux, ref OwnerData);
                 Params = "";
-                return aa;
+                return retValue;
             }
             catch (Exception ex)
             {
@@ -309,7 +309,7 @@ namespace KNmRacomBD
             }
             catch (System.ServiceModel.FaultException ex)
             {
-                throw new COMException(ex.Message); ;
+                throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
@@ -495,8 +495,7 @@ namespace KNmRacomBD
             try
             {
                 object[] Aux = (object[])pDataIN;
-                int retorna = com.GenerarRMT(Aux);
-                return retorna;
+                return com.GenerarRMT(Aux);
 
             }
             catch (System.ServiceModel.FaultException ex)
